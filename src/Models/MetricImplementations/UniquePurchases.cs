@@ -1,0 +1,12 @@
+using Mediachase.Commerce.Orders;
+using Mediachase.Commerce.Orders.Dto;
+using EPiServer.GoogleAnalytics.Models.MetricImplementations;
+
+namespace EPiServer.GoogleAnalytics.Commerce.Models.MetricImplementations
+{
+	[DashboardMetric]
+	public class UniquePurchases : GraphMetricBase
+	{
+		public UniquePurchases() {}
+	}
+}
