@@ -1,5 +1,6 @@
+using System.Collections.Generic;
 using Mediachase.Commerce.Orders;
-using Mediachase.Commerce.Orders.Dto;
+using EPiServer.GoogleAnalytics.Models;
 using EPiServer.GoogleAnalytics.Models.MetricImplementations;
 
 namespace EPiServer.GoogleAnalytics.Commerce.Models.MetricImplementations
@@ -7,19 +8,31 @@ namespace EPiServer.GoogleAnalytics.Commerce.Models.MetricImplementations
     [DashboardMetric]
     public class PerformingInternalSearches : ListMetricBase
     {
-        public override string Dimension
+        public override IEnumerable<Dimension> Dimension
         {
             get
             {
-                return "ga:searchKeyword";
+                return new List<Dimension>
+                {
+                    new Dimension
+                    {
+                        Name = "searchTerm"
+                    }
+                };
             }
         }
 
-        public override string Metric
+        public override IEnumerable<Metric> Metric
         {
             get
             {
-                return "ga:transactionRevenue";
+                return new List<Metric>
+                {
+                    new Metric
+                    {
+                        Name = "totalRevenue"
+                    }
+                };
             }
         }
 

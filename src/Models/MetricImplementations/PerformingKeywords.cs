@@ -1,5 +1,6 @@
+using System.Collections.Generic;
 using Mediachase.Commerce.Orders;
-using Mediachase.Commerce.Orders.Dto;
+using EPiServer.GoogleAnalytics.Models;
 using EPiServer.GoogleAnalytics.Models.MetricImplementations;
 
 namespace EPiServer.GoogleAnalytics.Commerce.Models.MetricImplementations
@@ -7,11 +8,17 @@ namespace EPiServer.GoogleAnalytics.Commerce.Models.MetricImplementations
     [DashboardMetric]
     public class PerformingKeywords : ItemRevenueListMetricBase
     {
-        public override string Dimension
+        public override IEnumerable<Dimension> Dimension
         {
             get
             {
-                return "ga:keyword";
+                return new List<Dimension>
+                {
+                    new Dimension
+                    {
+                        Name = "sessionManualTerm"
+                    }
+                };
             }
         }
 

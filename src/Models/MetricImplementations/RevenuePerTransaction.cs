@@ -1,5 +1,4 @@
 using Mediachase.Commerce.Orders;
-using Mediachase.Commerce.Orders.Dto;
 using EPiServer.GoogleAnalytics.Models.MetricImplementations;
 
 namespace EPiServer.GoogleAnalytics.Commerce.Models.MetricImplementations
