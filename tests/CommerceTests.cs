@@ -29,6 +29,7 @@ namespace EPiServer.GoogleAnalytics.Commerce.Tests
 
         public CommerceTests()
         {
+            // What an ASP.NET host tells System.Web, so that its configuration (read by JavaScriptSerializer) opens outside a web server.
             AppDomain.CurrentDomain.SetData(".appPath", Directory.GetCurrentDirectory());
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             SiteDefinition.Current = new SiteDefinition { Name = "Shop" };
