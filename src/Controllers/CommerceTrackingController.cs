@@ -41,9 +41,9 @@ namespace EPiServer.GoogleAnalytics.Commerce.Controllers
 
                 var serializer = new JavaScriptSerializer();
 
-                var jstData = serializer.Deserialize<object>(sb.ToString());
+                var transactionData = serializer.Deserialize<object>(sb.ToString());
 
-                return Json(jstData, JsonRequestBehavior.AllowGet);
+                return Json(transactionData, JsonRequestBehavior.AllowGet);
             }
         }
     }

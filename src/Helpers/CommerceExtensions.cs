@@ -52,16 +52,16 @@ namespace EPiServer.GoogleAnalytics.Commerce.Helpers
 
         public static void AddAnalyticsTransaction(this HttpContextBase context, Transaction transaction, bool clearWhenContextChanged, ContentReference contentLink)
         {
-             var transactionInteration = new AnalyticsInteraction(transaction.Method, transaction.Arguments)
+             var transactionInteraction = new AnalyticsInteraction(transaction.Method, transaction.Arguments)
              {
                  ClearWhenContextChanged = clearWhenContextChanged,
                  ContentLink = contentLink
              };
 
             var interactions = context.GetInteractions();
-            if (!interactions.Any(i => i.InteractionKey == transactionInteration.InteractionKey))
+            if (!interactions.Any(i => i.InteractionKey == transactionInteraction.InteractionKey))
             {
-                interactions.Add(transactionInteration);
+                interactions.Add(transactionInteraction);
             }
         }
 
