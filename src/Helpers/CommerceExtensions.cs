@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Web;
-using EPiServer.GoogleAnalytics.Helpers;
 using EPiServer.GoogleAnalytics.Web.Tracking;
 using EPiServer.GoogleAnalytics.Commerce.Web.Tracking;
 using Mediachase.Commerce.Orders;

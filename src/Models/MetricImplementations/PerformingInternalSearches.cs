@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Mediachase.Commerce.Orders;
 using EPiServer.GoogleAnalytics.Models;
 using EPiServer.GoogleAnalytics.Models.MetricImplementations;
 
@@ -43,7 +42,5 @@ namespace EPiServer.GoogleAnalytics.Commerce.Models.MetricImplementations
                 return "currency";
             }
         }
-
-        public PerformingInternalSearches() { }
     }
 }

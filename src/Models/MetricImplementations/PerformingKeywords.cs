@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Mediachase.Commerce.Orders;
 using EPiServer.GoogleAnalytics.Models;
 using EPiServer.GoogleAnalytics.Models.MetricImplementations;
 
@@ -21,7 +20,5 @@ namespace EPiServer.GoogleAnalytics.Commerce.Models.MetricImplementations
                 };
             }
         }
-
-        public PerformingKeywords() { }
     }
 }

@@ -1,4 +1,3 @@
-using Mediachase.Commerce.Orders;
 using EPiServer.GoogleAnalytics.Models.MetricImplementations;
 
 namespace EPiServer.GoogleAnalytics.Commerce.Models.MetricImplementations
@@ -6,6 +5,5 @@ namespace EPiServer.GoogleAnalytics.Commerce.Models.MetricImplementations
 	[DashboardMetric]
 	public class RevenuePerTransaction : GraphMetricBase
 	{
-		public RevenuePerTransaction() {}
 	}
 }

@@ -1,6 +1,5 @@
 using EPiServer.GoogleAnalytics.Models;
 using EPiServer.GoogleAnalytics.Services;
-using EPiServer.GoogleAnalytics.Web.Tracking;
 using EPiServer.ServiceLocation;
 
 namespace EPiServer.GoogleAnalytics.Commerce.Web.Tracking
