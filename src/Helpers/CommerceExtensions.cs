@@ -69,7 +69,7 @@ namespace EPiServer.GoogleAnalytics.Commerce.Helpers
             string orderId = order.TrackingNumber;
             var orderAddress = order.OrderAddresses.OfType<OrderAddress>().FirstOrDefault() ?? new OrderAddress();
             var orderForm = order.OrderForms[0];
-            var items = orderForm.LineItems.ToArray()
+            var items = orderForm.LineItems
                 .Select(li => li.ToEcommerceItem(orderId, order.BillingCurrency))
                 .ToArray();
             return Transaction.Create(

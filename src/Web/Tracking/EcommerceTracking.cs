@@ -29,7 +29,7 @@ namespace EPiServer.GoogleAnalytics.Commerce.Web.Tracking
         public override string ToString()
         {
              return string.Format(CultureInfo.InvariantCulture, "[\"{0}\", \"{1}\", \"{2}\", \"{3}\", \"{4}\", \"{5:0.00}\", \"{6}\", \"{7}\"]",
-                "_addItem", // {0}
+                Method, // {0}
                 OrderId.ToJsEncodedString(),    // {1}
                 SKU.ToJsEncodedString(),    // {2}
                 Name.ToJsEncodedString(),    // {3}
@@ -90,7 +90,7 @@ namespace EPiServer.GoogleAnalytics.Commerce.Web.Tracking
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "[\"{0}\", \"{1}\", \"{2}\", \"{3:0.00}\", \"{4:0.00}\", \"{5:0.00}\", \"{6}\", \"{7}\", \"{8}\", \"{9}\"]",
-                "_addTrans",    // {0}
+                Method,    // {0}
                 OrderId.ToJsEncodedString(),    // {1}
                 Store.ToJsEncodedString(),    // {2}
                 Total, // {3}
